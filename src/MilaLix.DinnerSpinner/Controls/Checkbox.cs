@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace MilaLix.DinnerSpinner.Controls
+{
+    public class Checkbox : View
+    {
+    }
+}
