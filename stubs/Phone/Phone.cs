@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using FFImageLoading.Svg.Forms;
 using MilaLix.DinnerSpinner;
 using TouchEffect;

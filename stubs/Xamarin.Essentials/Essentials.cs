@@ -45,7 +45,6 @@ namespace Xamarin.Essentials
         readonly string _name;
         DevicePlatform(string name) { _name = name; }
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
         public override string ToString() => _name;
     }
 
