@@ -50,7 +50,7 @@ namespace Xamarin.Forms
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (value is string text && type.IsEnum) return Enum.Parse(type, text, true);
             if (value is string name && type == typeof(Color))
-                return name.StartsWith("#") ? Color.FromHex(name) : typeof(Color).GetField(name).GetValue(null);
+                return name.StartsWith("#") ? Color.FromHex(name) : typeof(Color).GetField(name)?.GetValue(null) ?? throw new FormatException("Unknown color " + name);
             if (type == typeof(string)) return System.Convert.ToString(value, CultureInfo.InvariantCulture);
             var implicitOperator = type.GetMethod("op_Implicit", new[] { value.GetType() });
             if (implicitOperator != null) return implicitOperator.Invoke(null, new[] { value });
