@@ -5,15 +5,15 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    // Stand-in only: the device as the phone host sets it.
+    // Stand-in only: the device as the phone host sets it when it starts.
     public static class DeviceHost
     {
-        public static DisplayInfo Display = new DisplayInfo(1080, 2340, 2.75);
+        public static DisplayInfo Display;
         public static DevicePlatform Platform = DevicePlatform.Android;
-        public static bool LocationAllowed = true;
+        public static bool LocationAllowed;
         public static Location Position;
-        public static NetworkAccess Network = NetworkAccess.Internet;
-        public static Action<string> Opened = Console.WriteLine;
+        public static NetworkAccess Network;
+        public static Action<string> Opened;
 
         public static void SetNetwork(NetworkAccess access)
         {
