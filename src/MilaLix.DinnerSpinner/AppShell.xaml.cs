@@ -13,6 +13,8 @@ namespace MilaLix.DinnerSpinner
     {
         public const string OFFLINE = "Offline";
         public const string ONLINE = "Online";
+
+        ShellItem _currentScreen;
         
         public AppShell()
         {
@@ -30,12 +32,15 @@ namespace MilaLix.DinnerSpinner
         
         protected async Task ShowOfflineScreen(object sender)
         {
+            _currentScreen ??= CurrentItem;
             await GoToAsync("//offline");
         }
 
-        protected async Task ShowCurrentScreen(object sender)
+        protected Task ShowCurrentScreen(object sender)
         {
-            await GoToAsync("//landing");
+            if (_currentScreen != null) CurrentItem = _currentScreen;
+            _currentScreen = null;
+            return Task.CompletedTask;
         }
 
     }

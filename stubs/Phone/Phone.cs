@@ -18,12 +18,13 @@ public sealed class Phone
     readonly List<View> _taps = new List<View>();
     readonly List<View> _views = new List<View>();
 
-    // Options: --gps LAT,LON  --deny-location  --screen WIDTHxHEIGHT@DENSITY
+    // Options: --gps LAT,LON  --deny-location  --location-off  --screen WIDTHxHEIGHT@DENSITY
     public Phone(TextWriter output, IList<string> options)
     {
         _out = output;
         DeviceHost.Display = new DisplayInfo(1080, 2340, 2.75);
         DeviceHost.LocationAllowed = !options.Contains("--deny-location");
+        DeviceHost.LocationOff = options.Contains("--location-off");
         DeviceHost.Position = null;
         DeviceHost.Network = NetworkAccess.Internet;
         DeviceHost.Opened = line => _out.WriteLine(line);

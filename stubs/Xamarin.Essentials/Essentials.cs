@@ -11,6 +11,7 @@ namespace Xamarin.Essentials
         public static DisplayInfo Display;
         public static DevicePlatform Platform = DevicePlatform.Android;
         public static bool LocationAllowed;
+        public static bool LocationOff;
         public static Location Position;
         public static NetworkAccess Network;
         public static Action<string> Opened;
@@ -89,8 +90,15 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
-        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(DeviceHost.Position);
-        public static Task<Location> GetLocationAsync() => Task.FromResult(DeviceHost.Position);
+        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(DeviceHost.LocationOff ? null : DeviceHost.Position);
+        public static Task<Location> GetLocationAsync() => DeviceHost.LocationOff
+            ? Task.FromException<Location>(new FeatureNotEnabledException("Location services are not enabled on the device."))
+            : Task.FromResult(DeviceHost.Position);
+    }
+
+    public class FeatureNotEnabledException : InvalidOperationException
+    {
+        public FeatureNotEnabledException(string message) : base(message) { }
     }
 
     public static class Browser

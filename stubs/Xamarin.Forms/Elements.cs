@@ -407,7 +407,7 @@ namespace Xamarin.Forms
 
         public static Shell Current => Application.Current?.MainPage as Shell;
         public IList<ShellItem> Items { get; }
-        public ShellItem CurrentItem => _currentItem ?? Items[0];
+        public ShellItem CurrentItem { get => _currentItem ?? Items[0]; set => Change(() => _currentItem = value); }
         public object FlyoutBackgroundColor { get; set; }
         public bool FlyoutIsPresented { get; set; }
         internal Page CurrentPage => CurrentItem.Stack.Last();

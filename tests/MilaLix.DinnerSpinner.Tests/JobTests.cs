@@ -41,6 +41,11 @@ public class JobTests
             Assert.DoesNotContain(phone.Screen(), line => line.Contains("Current Location"));
             return Task.CompletedTask;
         });
+        PhoneRun.Start("--gps 40.44,-79.99 --location-off", async (phone, output) =>
+        {
+            await phone.Tap("image: ic_map-marker-alt");
+            Assert.Contains("Allow location access to search near you, or type a place.", phone.Screen());
+        });
     }
 
     [Fact]
@@ -134,6 +139,12 @@ public class JobTests
             DeviceHost.Network = NetworkAccess.Internet;
             await phone.Tap("Refresh");
             Assert.Equal("== LandingPage", phone.Screen()[0]);
+            await Spin(phone, "97209");
+            await phone.Tap("Pearl District Sushi");
+            await phone.Act("online");
+            await phone.Act("offline");
+            await phone.Act("online");
+            Assert.Equal("== DetailPage: Pearl District Sushi", phone.Screen()[0]);
         });
     }
 

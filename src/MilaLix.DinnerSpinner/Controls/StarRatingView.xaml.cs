@@ -16,9 +16,9 @@ namespace MilaLix.DinnerSpinner.Controls
 
         public static readonly BindableProperty RatingProperty = BindableProperty.Create(propertyName: "Rating", returnType: typeof(double), declaringType: typeof(StarRatingView), propertyChanged: SetRating);
 
-        public string Rating
+        public double Rating
         {
-            get => (string)GetValue(RatingProperty);
+            get => (double)GetValue(RatingProperty);
             set => SetValue(RatingProperty, value);
         }
 

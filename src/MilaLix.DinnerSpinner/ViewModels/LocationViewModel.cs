@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
@@ -50,7 +51,8 @@ namespace MilaLix.DinnerSpinner.ViewModels
             if (status != PermissionStatus.Granted)
                 status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
             if (status != PermissionStatus.Granted) return false;
-            Location = await Geolocation.GetLastKnownLocationAsync() ?? await Geolocation.GetLocationAsync();
+            try { Location = await Geolocation.GetLastKnownLocationAsync() ?? await Geolocation.GetLocationAsync(); }
+            catch (Exception) { return false; }
             return true;
         }
 
