@@ -49,11 +49,11 @@ namespace MilaLix.DinnerSpinner
         {
             if (e.NetworkAccess == NetworkAccess.None)
             {
-                MessagingCenter.Send(Shell.Current, "Offline");
+                MessagingCenter.Send(Shell.Current, AppShell.OFFLINE);
             }
             else if (e.NetworkAccess != NetworkAccess.None)
             {
-                MessagingCenter.Send(Shell.Current, "Online");
+                MessagingCenter.Send(Shell.Current, AppShell.ONLINE);
             }
         }
 

@@ -17,7 +17,7 @@ namespace MilaLix.DinnerSpinner.Views
 			Button.IsEnabled = false;
 			if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 			{
-				MessagingCenter.Send(Shell.Current, "Online");
+				MessagingCenter.Send(Shell.Current, AppShell.ONLINE);
 			}
 			Button.IsEnabled = true;
 		}
